@@ -501,7 +501,7 @@ namespace LORVIVIO.Metadata.Characters
                 UInt32 uintVal = 0;
                 if (!UInt32.TryParse(value, out uintVal) && value.StartsWith("0x", true, System.Globalization.CultureInfo.CurrentCulture))
                 {
-                    UInt32.TryParse(value.Substring(2), out uintVal);
+                    UInt32.TryParse(value.Substring(2), System.Globalization.NumberStyles.HexNumber, null, out uintVal);
                 }
 
                 InclusionSet = uintVal;
@@ -515,7 +515,7 @@ namespace LORVIVIO.Metadata.Characters
                 UInt32 uintVal = 0;
                 if (!UInt32.TryParse(value, out uintVal) && value.StartsWith("0x", true, System.Globalization.CultureInfo.CurrentCulture))
                 {
-                    UInt32.TryParse(value.Substring(2), out uintVal);
+                    UInt32.TryParse(value.Substring(2), System.Globalization.NumberStyles.HexNumber, null, out uintVal);
                 }
 
                 ExclusionSet = uintVal;
