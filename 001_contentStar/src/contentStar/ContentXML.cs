@@ -8,6 +8,7 @@ using LORVIVIO.Metadata.Parser;
 using LORVIVIO.Base.Editor;
 using System.Xml;
 using System.Xml.Serialization;
+using contentStar;
 
 namespace ContentStar
 {

@@ -100,7 +100,7 @@ namespace ContentStar
         {
             try
             {
-                string typeMappingFile = Application.StartupPath + "\\" + Globals.FILE_TYPE_MAPPING_FILE;
+                string typeMappingFile = Path.Combine(Application.StartupPath, Globals.FILE_TYPE_MAPPING_FILE);
                 if (File.Exists(typeMappingFile))
                 {
                     OutputWindow.appendOutput("Reading " + typeMappingFile, OutputWindow.MessageType.IMPORTANT, true);
@@ -123,7 +123,7 @@ namespace ContentStar
         {
             try
             {
-                string typeMappingFile = Application.StartupPath + "\\" + Globals.FILE_TYPE_MAPPING_FILE;
+                string typeMappingFile = Path.Combine(Application.StartupPath, Globals.FILE_TYPE_MAPPING_FILE);
                 OutputWindow.appendOutput("Saving " + typeMappingFile, OutputWindow.MessageType.IMPORTANT, true);
                 CommandPrompt.perforceCheckout(typeMappingFile);
                 if (m_fileWatcher != null)

@@ -101,7 +101,7 @@ namespace ContentStar
         {
             try
             {
-                string globalFieldsFile = Application.StartupPath + "\\" + Globals.GLOBAL_FIELDS_FILE;
+                string globalFieldsFile = Path.Combine(Application.StartupPath, Globals.GLOBAL_FIELDS_FILE);
                 if (File.Exists(globalFieldsFile))
                 {
                     OutputWindow.appendOutput("Reading " + globalFieldsFile, OutputWindow.MessageType.IMPORTANT, true);
@@ -124,7 +124,7 @@ namespace ContentStar
         {
             try
             {
-                string globalFieldsFile = Application.StartupPath + "\\" + Globals.GLOBAL_FIELDS_FILE;
+                string globalFieldsFile = Path.Combine(Application.StartupPath, Globals.GLOBAL_FIELDS_FILE);
                 OutputWindow.appendOutput("Saving " + globalFieldsFile, OutputWindow.MessageType.IMPORTANT, true);
                 CommandPrompt.perforceCheckout(globalFieldsFile);
                 if (m_fileWatcher != null)
@@ -175,6 +175,7 @@ namespace ContentStar
                 }
             }
             GlobalFieldsBank newBank = new GlobalFieldsBank();
+            newBank.m_name = bankName;
             addNewGlobalFieldBank(newBank);
             return newBank;
         }

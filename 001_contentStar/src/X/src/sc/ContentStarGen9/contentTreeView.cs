@@ -92,7 +92,7 @@ namespace contentStar
 
             if (m_contentProject != null && m_branch != null)
             {
-                string pathLower = (m_fullFilePath.ToLower()) + "\\";
+                string pathLower = (m_fullFilePath.ToLower()) + System.IO.Path.DirectorySeparatorChar;
 
                 List<IBranch> validBranches = m_contentProject.getValidBranches();
 
@@ -105,8 +105,8 @@ namespace contentStar
                 {
                     foreach (KeyValuePair<Platform, ITarget> target in branch.Targets)
                     {
-                        string subDir = @"\" +
-                                        ContentStar.BuildManager.GetDirectoryPlatformName(target.Key).ToLower() + @"\";
+                        string subDir = System.IO.Path.DirectorySeparatorChar +
+                                        ContentStar.BuildManager.GetDirectoryPlatformName(target.Key).ToLower() + System.IO.Path.DirectorySeparatorChar;
 
                         if (pathLower.Contains(subDir))
                         {
