@@ -36,13 +36,13 @@ namespace ContentStar.Tests
             List<string> projects = m_fixture.OnWindow(() => m_fixture.Window.m_projectTree.Nodes.Cast<TreeNode>().Select(node => node.Text).ToList());
             TreeNode branch = m_fixture.OnWindow(() => m_fixture.ProjectNode("mpSample").Nodes[0]);
             List<string> branchChildren = m_fixture.OnWindow(() => branch.Nodes.Cast<TreeNode>().Select(node => node.Text).ToList());
-            TreeNode x64 = m_fixture.OnWindow(() => branch.Nodes[2]);
-            List<string> x64Children = m_fixture.OnWindow(() => x64.Nodes.Cast<TreeNode>().Select(node => node.Text).ToList());
+            TreeNode common = m_fixture.OnWindow(() => branch.Nodes[0]);
+            List<string> commonChildren = m_fixture.OnWindow(() => common.Nodes.Cast<TreeNode>().Select(node => node.Text).ToList());
 
             Assert.Equal(new[] { "mpSample", "mpSampleOld" }, projects);
             Assert.Equal("dev", m_fixture.OnWindow(() => branch.Text));
             Assert.Equal(new[] { "common", "ps4", "x64" }, branchChildren);
-            Assert.Equal(new[] { "audio", "levels" }, x64Children);
+            Assert.Equal(new[] { "data", "content_unlocks.meta" }, commonChildren);
             Assert.Equal(5, m_fixture.Files(m_fixture.ProjectNode("mpSample")).Count);
             Assert.Empty(m_fixture.Files(m_fixture.ProjectNode("mpSampleOld")));
             Assert.Contains("FileTypeMappings.xml", m_fixture.Output);
@@ -182,14 +182,14 @@ namespace ContentStar.Tests
             exclusions.CullExcludedNodes(ref files, Platform.Win64);
             Assert.Equal(5, files.Count);
             exclusions.CullExcludedNodes(ref files, Platform.PS4);
-            Assert.Equal(new[] { "mpsample_unlocks.meta", "shop_ped_apparel.meta", "dlc_mpsample_sounds.dat54.rel" }, files.Select(file => file.Text));
+            Assert.Equal(new[] { "shop_ped_apparel.meta", "content_unlocks.meta", "dlc_mpsample_sounds.dat54.rel" }, files.Select(file => file.Text));
 
-            Assert.True(exclusions.IsExcluded("mpsample_unlocks.meta", BuildManager.BuildType.ALL));
+            Assert.True(exclusions.IsExcluded("content_unlocks.meta", BuildManager.BuildType.ALL));
             Assert.True(exclusions.IsExcluded("dlc_mpsample_sounds.dat54.rel", BuildManager.BuildType.ALL));
             Assert.False(exclusions.IsExcluded("dlc_mpsample_sounds.dat54.rel", BuildManager.BuildType.NONE));
             Assert.False(exclusions.IsExcluded("mpsample.rpf", BuildManager.BuildType.ALL));
             Assert.True(exclusions.IsFullyExcluded("dlc_mpsample_sounds.dat54.rel", BuildManager.BuildType.ALL));
-            Assert.False(exclusions.IsFullyExcluded("mpsample_unlocks.meta", BuildManager.BuildType.ALL));
+            Assert.False(exclusions.IsFullyExcluded("content_unlocks.meta", BuildManager.BuildType.ALL));
         }
 
         [Fact]
@@ -218,7 +218,7 @@ namespace ContentStar.Tests
             {
                 "dlc_mpSample:/common/data/shop_ped_apparel.meta|SHOP_PED_APPAREL_META_FILE|false",
                 "dlc_mpSample:/%PLATFORM%/levels/mpsample/|RPF_FILE|true",
-                "dlc_mpSample:/common/data/mpsample_unlocks.meta|CONTENT_UNLOCKING_META_FILE|false",
+                "dlc_mpSample:/common/content_unlocks.meta|CONTENT_UNLOCKING_META_FILE|false",
                 "dlc_mpSample:/%PLATFORM%/levels/mpsample/mpsample.rpf|RPF_FILE|true",
                 "dlc_mpSample:/%PLATFORM%/audio/sfx/dlc_mpsample_sounds.dat|AUDIO_SOUNDDATA|false"
             }, root.Element("dataFiles").Elements().Select(file =>
@@ -235,7 +235,7 @@ namespace ContentStar.Tests
                 "dlc_mpSample:/%PLATFORM%/levels/mpsample/mpsample.rpf",
                 "dlc_mpSample:/%PLATFORM%/audio/sfx/dlc_mpsample_sounds.dat"
             }, changeSets["MPSAMPLE" + Globals.PROJECT_CS_SUFFIX]);
-            Assert.Equal(new[] { "dlc_mpSample:/common/data/mpsample_unlocks.meta" }, changeSets["MPSAMPLE" + Globals.UNLOCKS_CS_SUFFIX]);
+            Assert.Equal(new[] { "dlc_mpSample:/common/content_unlocks.meta" }, changeSets["MPSAMPLE" + Globals.UNLOCKS_CS_SUFFIX]);
             Assert.Contains("File does not have a type mapping! " + unmapped.FullFilePath, m_fixture.Output);
         }
 
