@@ -74,6 +74,13 @@ namespace ContentStar.Tests
             ArrayTunable ids = root["ids"] as ArrayTunable;
             Assert.Equal(3, ids.Length);
             Assert.All(ids, id => Assert.Equal(0, (id as U8Tunable).Value));
+
+            string source = Path.GetTempFileName();
+            File.WriteAllText(source, "<Test__Sample><ids><Item value=\"7\" /></ids></Test__Sample>");
+            ArrayTunable read = new MetaFile(source, LoadDefinitions()).Members["ids"] as ArrayTunable;
+            Assert.Equal(3, read.Length);
+            Assert.Equal(7, (read[0] as U8Tunable).Value);
+            Assert.Equal(0, (read[2] as U8Tunable).Value);
         }
 
         [Fact]

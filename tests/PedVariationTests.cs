@@ -32,6 +32,11 @@ namespace ContentStar.Tests
             return (PedComponentVariation)file.PedVariation.ComponentVariations[index];
         }
 
+        private static PropTextureVariation PropTexture(PedVariationMetaFile file, int prop, int texture)
+        {
+            return (PropTextureVariation)((PedPropVariation)file.PedVariation.PropVariations[prop]).TextureVariations[texture];
+        }
+
         private static StructureTunable Item(StructureTunable parent, string array, int index)
         {
             return (StructureTunable)((ArrayTunable)parent[array])[index];
@@ -93,6 +98,9 @@ namespace ContentStar.Tests
 
             Assert.Equal(16u, Component(file, 1).InclusionSet);
             Assert.Equal(31u, Component(file, 2).ExclusionSet);
+            PropTextureVariation texture = PropTexture(file, 1, 1);
+            Assert.Equal(3u, texture.InclusionSet);
+            Assert.Equal(4u, texture.ExclusionSet);
         }
 
         [Fact]
@@ -172,6 +180,9 @@ namespace ContentStar.Tests
             PedVariationMetaFile file = Load(SampleFile);
             Component(file, 3).SetSecondAudioIdentifier("AUDIO_DENIM");
             file.SelectionSets.AddSelectionSet("formal").SetPropDrawableId(0, 3);
+            PropTextureVariation texture = PropTexture(file, 1, 1);
+            texture.SetInclusionSet(0x11);
+            texture.SetExclusionSet(0x22);
             string saved = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString(), "saved.xml");
 
             file.Serialise(saved);
@@ -179,6 +190,9 @@ namespace ContentStar.Tests
 
             Assert.Equal("AUDIO_DENIM", Component(read, 3).SecondAudioIdentifier);
             Assert.Equal(3, read.SelectionSets.Sets.Last().GetPropDrawableId(0));
+            PropTextureVariation readTexture = PropTexture(read, 1, 1);
+            Assert.Equal(0x11u, readTexture.InclusionSet);
+            Assert.Equal(0x22u, readTexture.ExclusionSet);
             Assert.Equal(5, read.PedVariation.ComponentVariations.Length);
         }
 

@@ -79,12 +79,13 @@ namespace LORVIVIO.Metadata.Data
         }
 
         /// <summary>
-        /// Reads one element per child element.
+        /// Reads one element per child element; a fixed array keeps its default elements past those read.
         /// </summary>
         public override void Deserialise(XmlElement element)
         {
             IMember elementType = ((ArrayMember)this.Definition).ElementType;
-            this.Items = element.ChildNodes.OfType<XmlElement>().Select(item => XmlTunableFactory.Create(this, elementType, item)).ToList();
+            List<ITunable> read = element.ChildNodes.OfType<XmlElement>().Select(item => XmlTunableFactory.Create(this, elementType, item)).ToList();
+            this.Items = read.Concat(this.Items.Skip(read.Count)).ToList();
         }
 
         /// <summary>

@@ -244,6 +244,39 @@ namespace LORVIVIO.Metadata.Characters
                     }
                 );
             }
+
+            if (InclusionSetTunable != null)
+            {
+                this.InclusionSet = ParseSet(InclusionSetTunable.Value);
+                this.InclusionSetChanged += new EventHandler((s, e) =>
+                    {
+                        InclusionSetTunable.Value = this.InclusionSet.ToString();
+                    }
+                );
+            }
+
+            if (ExclusionSetTunable != null)
+            {
+                this.ExclusionSet = ParseSet(ExclusionSetTunable.Value);
+                this.ExclusionSetChanged += new EventHandler((s, e) =>
+                    {
+                        ExclusionSetTunable.Value = this.ExclusionSet.ToString();
+                    }
+                );
+            }
+        }
+
+        /// <summary>
+        /// Parses a set value written in decimal or as 0x hexadecimal; 0 when it is neither.
+        /// </summary>
+        private static uint ParseSet(String value)
+        {
+            UInt32 uintVal = 0;
+            if (!UInt32.TryParse(value, out uintVal) && value.StartsWith("0x", true, System.Globalization.CultureInfo.CurrentCulture))
+            {
+                UInt32.TryParse(value.Substring(2), System.Globalization.NumberStyles.HexNumber, null, out uintVal);
+            }
+            return uintVal;
         }
 
         /// <summary>
