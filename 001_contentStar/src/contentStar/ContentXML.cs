@@ -47,7 +47,7 @@ namespace ContentStar
 
                     ArrayTunable dataFilesArray = rootSt["dataFiles"] as ArrayTunable;
 
-                    foreach (StructureTunable dataFile in dataFilesArray.OfType<StructureTunable>())
+                    foreach (StructureTunable dataFile in (dataFilesArray != null ? dataFilesArray.OfType<StructureTunable>() : Enumerable.Empty<StructureTunable>()))
                     {
                         StringTunable filename = dataFile["filename"] as StringTunable;
                         if (filename != null && filename.Value != null)
@@ -87,7 +87,7 @@ namespace ContentStar
                                 List<ArrayTunable> filesToEnableArraysArray = new List<ArrayTunable>();
                                 ArrayTunable mapChangeSetData = contentChangeSet["mapChangeSetData"] as ArrayTunable;
                                 filesToEnableArraysArray.Add(contentChangeSet["filesToEnable"] as ArrayTunable);
-                                foreach (StructureTunable mapChangeSet in mapChangeSetData.OfType<StructureTunable>())
+                                foreach (StructureTunable mapChangeSet in (mapChangeSetData != null ? mapChangeSetData.OfType<StructureTunable>() : Enumerable.Empty<StructureTunable>()))
                                 {
                                     ArrayTunable filesToEnable = mapChangeSet["filesToEnable"] as ArrayTunable;
                                     if (filesToEnable != null)
@@ -96,7 +96,7 @@ namespace ContentStar
                                     }
                                 }
 
-                                foreach (ArrayTunable filesToEnableArray in filesToEnableArraysArray)
+                                foreach (ArrayTunable filesToEnableArray in filesToEnableArraysArray.Where(array => array != null))
                                 {
                                     foreach (StringTunable file in filesToEnableArray.OfType<StringTunable>())
                                     {
@@ -440,7 +440,7 @@ namespace ContentStar
             {
                 StructureTunable rootSt = findOrCreateStructTunableInMetaFile(m_rootTag);
 
-                if (rootSt != null)
+                if (rootSt != null && getContentChangeSets() != null)
                 {
                     ArrayTunable contentChangeSetsArray = getContentChangeSets();
 
@@ -487,7 +487,7 @@ namespace ContentStar
                                             }
                                         }
 
-                                        for (int i = 0; i < copyFilesToEnable.Length; ++i)
+                                        for (int i = 0; copyFilesToEnable != null && i < copyFilesToEnable.Length; ++i)
                                         {
                                             StringTunable tun = copyFilesToEnable[i] as StringTunable;
                                             if (tun != null)
@@ -511,7 +511,7 @@ namespace ContentStar
                                             }
                                         }
 
-                                        if (copyFilesToEnable.Length > 0)
+                                        if (copyFilesToEnable != null && copyFilesToEnable.Length > 0)
                                         {
                                             if (copyChangeSetFiles != null)
                                             {

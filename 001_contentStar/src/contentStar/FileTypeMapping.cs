@@ -145,6 +145,10 @@ namespace ContentStar
             catch (Exception ex)
             {
                 OutputWindow.appendOutput(ex.Message, OutputWindow.MessageType.ERROR, true);
+                if (m_fileWatcher != null)
+                {
+                    m_fileWatcher.EnableRaisingEvents = true;
+                }
             }
         }
 
@@ -218,7 +222,7 @@ namespace ContentStar
             string hintMapping = string.Empty;
             // if we get to here no mapping could be found for this meta tag
             // show an input dialog asking to enter mapping value and map the file to
-            if (Globals.InputBox("File path mapping value required", "Enter file path mapping value for " + filePath + " (" + enumMapping + "):", ref hintMapping, contentStar.Program.getForm()) == DialogResult.OK)
+            if (Globals.InputBox("File path mapping value required", "Enter file path mapping value for " + filePath + " (" + enumMapping + "):", ref hintMapping, contentStar.Program.getForm()) == DialogResult.OK && hintMapping.Length > 0)
             {   
                 foreach (FileTypeMapping mapping in m_typeMappings)
                 {

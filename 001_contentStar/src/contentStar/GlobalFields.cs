@@ -146,6 +146,10 @@ namespace ContentStar
             catch (Exception ex)
             {
                 OutputWindow.appendOutput(ex.Message, OutputWindow.MessageType.ERROR, true);
+                if (m_fileWatcher != null)
+                {
+                    m_fileWatcher.EnableRaisingEvents = true;
+                }
             }
         }
 

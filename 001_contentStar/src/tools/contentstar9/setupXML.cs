@@ -172,12 +172,12 @@ namespace ContentStar
                     }//end foreach
 
                     //Remove dependent ommisions
-                    if (String.Compare(typeEnumTunable.ValueAsString, "EXTRACONTENT_TU_PACK", true) == 0)
+                    if (typeEnumTunable != null && String.Compare(typeEnumTunable.ValueAsString, "EXTRACONTENT_TU_PACK", true) == 0)
                     {
                         typeEnumTunable.ValueAsString = "EXTRACONTENT_PAID_PACK";
                         setupTunable.Remove("order");
                     }//end if
-                    else if (String.Compare(typeEnumTunable.ValueAsString, "EXTRACONTENT_PAID_PACK", true) == 0)
+                    else if (typeEnumTunable != null && String.Compare(typeEnumTunable.ValueAsString, "EXTRACONTENT_PAID_PACK", true) == 0)
                     {
                         setupTunable.Remove("order");
                     }//end if
@@ -213,7 +213,7 @@ namespace ContentStar
                         subPackCountIntTunable.Value = project.m_subPackCount;
                     }//end if
 
-                    OutputWindow.appendOutput("Writing " + m_filePath + " deviceName [" + deviceNameStringTunable.Value + "] nameHash [" + nameHashStringTunable.Value + "]", OutputWindow.MessageType.IMPORTANT, true);
+                    OutputWindow.appendOutput("Writing " + m_filePath + " deviceName [" + (deviceNameStringTunable != null ? deviceNameStringTunable.Value : "") + "] nameHash [" + (nameHashStringTunable != null ? nameHashStringTunable.Value : "") + "]", OutputWindow.MessageType.IMPORTANT, true);
                 }//end if
                 else
                 {
