@@ -42,6 +42,7 @@ namespace ContentStar.Tests
             Assert.Equal(2, (item["count"] as S32Tunable).Value);
             Assert.Equal(3, (root["ids"] as ArrayTunable).Length);
             Assert.Equal("third", (((root["link"] as PointerTunable).Value as StructureTunable)["name"] as StringTunable).Value);
+            Assert.Equal("scoped", (root["scope::note"] as StringTunable).Value);
 
             string written = Path.GetTempFileName();
             file.Serialise(written);
@@ -62,7 +63,7 @@ namespace ContentStar.Tests
             Assert.Equal(string.Empty, (root["bits"] as BitsetTunable).Value);
             Assert.Equal(0, (root["children"] as ArrayTunable).Length);
             Assert.Null((root["link"] as PointerTunable).Value);
-            Assert.Equal(13, root.Count);
+            Assert.Equal(14, root.Count);
         }
 
         [Fact]

@@ -89,6 +89,12 @@ namespace ContentStar.Tests
 
             Assert.Equal("AUDIO_BOOTS", feet.FirstAudioIdentifier);
             Assert.Equal("AUDIO_NONE", feet.SecondAudioIdentifier);
+
+            // Without the audio ids enumeration nothing is checked and the file's ids stay
+            m_dictionary.Enumerations.Remove("workbench::PedVariation::AudioIds");
+            PedComponentVariation feetWithoutAudioIds = Component(Load(SampleFile), 4);
+            Assert.Null(feetWithoutAudioIds.ValidAudioValues);
+            Assert.Equal("AUDIO_DENIM", feetWithoutAudioIds.SecondAudioIdentifier);
         }
 
         [Fact]
@@ -150,6 +156,13 @@ namespace ContentStar.Tests
             Assert.Equal(6u, (metaData["propFlags"] as U32Tunable).Value);
             Assert.Equal(5, (metaData["stickyness"] as U8Tunable).Value);
             Assert.Equal(1.5f, ((metaData["expressionMods"] as ArrayTunable)[0] as FloatTunable).Value);
+            // Undo restores the whole array
+            Single[] restored = (Single[])prop.Expressions.Clone();
+            restored[0] = 0.0f;
+            restored[3] = 2.5f;
+            typeof(PedPropVariation).GetProperty("Expressions").SetValue(prop, restored);
+            Assert.Equal(0.0f, ((metaData["expressionMods"] as ArrayTunable)[0] as FloatTunable).Value);
+            Assert.Equal(2.5f, ((metaData["expressionMods"] as ArrayTunable)[3] as FloatTunable).Value);
             StructureTunable texture = Item(metaData, "texData", 1);
             Assert.Equal(9, (texture["exclusionId"] as U8Tunable).Value);
             Assert.Equal(10, (texture["distribution"] as U8Tunable).Value);

@@ -13,6 +13,7 @@
     <array name="children"><struct type="Test::Child" /></array>
     <array name="ids" size="3"><u8 /></array>
     <pointer name="link" type="Test::Child" policy="owner" />
+    <string name="scope::note" />
   </structdef>
   <structdef type="Test::Child">
     <string name="name" />

@@ -74,9 +74,9 @@ namespace LORVIVIO.Metadata.Data
         {
             foreach (XmlElement child in element.ChildNodes.OfType<XmlElement>())
             {
-                ITunable tunable;
-                if (this.TryGetValue(child.Name, out tunable))
-                    this[child.Name] = XmlTunableFactory.Create(this, tunable.Definition, child);
+                String name = this.Keys.FirstOrDefault(key => XmlEscape.EscapeDataTypeString(key) == child.Name);
+                if (name != null)
+                    this[name] = XmlTunableFactory.Create(this, this[name].Definition, child);
             }
         }
         #endregion // Methods

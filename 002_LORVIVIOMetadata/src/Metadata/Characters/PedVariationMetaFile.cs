@@ -189,6 +189,7 @@ namespace LORVIVIO.Metadata.Characters
                     }
                     catch (Exception ex)
                     {
+                        throw (new ParserException(String.Format("Exception serialising {0}.  See InnerException.", tunable.Name), ex));
                     }                    
                 }
             }
@@ -291,7 +292,7 @@ namespace LORVIVIO.Metadata.Characters
                                                 if (compNameTunable != null && audioValueTunable != null)
                                                 {
 
-                                                    if (!audioIdVariationValues.ContainsKey(compNameTunable.Value.ToLower()))
+                                                    if (audioIds != null && !audioIdVariationValues.ContainsKey(compNameTunable.Value.ToLower()))
                                                     {
                                                         audioIdVariationValues.Add(compNameTunable.Value.ToLower(), new List<String>());
                                                         foreach (String k in audioIds.Values.Keys)

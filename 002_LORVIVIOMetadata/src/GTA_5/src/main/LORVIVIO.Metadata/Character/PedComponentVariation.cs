@@ -216,8 +216,15 @@ namespace LORVIVIO.Metadata.Characters
             get { return m_expression; }
             private set
             {
+                Single[] previous = m_expression;
                 if (SetPropertyValue(ref m_expression, value, "Expressions") && ExpressionValueChanged != null)
-                    ExpressionValueChanged(this, new ExpressionChangedEventArgs(1));
+                {
+                    for (int i = 0; i < value.Length; i++)
+                    {
+                        if (previous[i] != value[i])
+                            ExpressionValueChanged(this, new ExpressionChangedEventArgs(i));
+                    }
+                }
             }
         }
 
@@ -395,12 +402,12 @@ namespace LORVIVIO.Metadata.Characters
                     }
                     else
                     {
-                        FirstAudioIdentifier = componentAudioIds[name].FirstOrDefault();
+                        FirstAudioIdentifier = defaultString = componentAudioIds[name].FirstOrDefault();
                     }
                 }
                 else
                 {
-                    FirstAudioIdentifier = componentAudioIds[name].FirstOrDefault();
+                    FirstAudioIdentifier = defaultString = componentAudioIds[name].FirstOrDefault();
                 }
             }
             else if (audioIds != null)
@@ -451,7 +458,7 @@ namespace LORVIVIO.Metadata.Characters
             if (audioTunable != null)
             {
                 FirstAudioIdentifier = audioTunable.Value;
-                if (!ValidAudioValues.Contains(audioTunable.Value))
+                if (ValidAudioValues != null && !ValidAudioValues.Contains(audioTunable.Value))
                 {
                     FirstAudioIdentifier = defaultString;
                 }
@@ -462,7 +469,7 @@ namespace LORVIVIO.Metadata.Characters
             if (audioTunable2 != null)
             {
                 SecondAudioIdentifier = audioTunable2.Value;
-                if (!ValidAudioValues.Contains(audioTunable2.Value))
+                if (ValidAudioValues != null && !ValidAudioValues.Contains(audioTunable2.Value))
                 {
                     SecondAudioIdentifier = defaultString;
                 }

@@ -62,9 +62,16 @@ namespace LORVIVIO.Metadata.Characters
             get { return m_expression; }
             private set
             {
+                Single[] previous = m_expression;
                 if (SetPropertyValue(ref m_expression, value, "Expressions") && ExpressionValueChanged != null)
                 {
-                    ExpressionValueChanged(this, new ExpressionChangedEventArgs(1));
+                    for (Int32 i = 0; i < value.Length; ++i)
+                    {
+                        if (previous[i] != value[i])
+                        {
+                            ExpressionValueChanged(this, new ExpressionChangedEventArgs(i));
+                        }
+                    }
                 }
             }
         }
