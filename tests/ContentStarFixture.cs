@@ -115,6 +115,27 @@ namespace ContentStar.Tests
             return condition();
         }
 
+        /// <summary>
+        /// Writes a watched file, trying again while the watcher's read of an earlier change holds it open (Mono
+        /// empties the file on such a failed open), then touches it so that the watcher reads it after the write
+        /// </summary>
+        public static void WriteWatchedFile(string path, string text)
+        {
+            for (int attempt = 0; ; attempt++)
+            {
+                try
+                {
+                    File.WriteAllText(path, text);
+                    break;
+                }
+                catch (IOException) when (attempt < 200)
+                {
+                    Thread.Sleep(50);
+                }
+            }
+            File.SetLastWriteTimeUtc(path, DateTime.UtcNow);
+        }
+
         public void Dispose()
         {
             Window.Invoke(new Action(Window.Close));

@@ -99,7 +99,7 @@ namespace ContentStar.Tests
             }
             finally
             {
-                File.WriteAllText(mappingsFile, original);
+                ContentStarFixture.WriteWatchedFile(mappingsFile, original);
                 FileTypeMappingMgr.readTypeMappings();
             }
         }
@@ -149,7 +149,7 @@ namespace ContentStar.Tests
             }
             finally
             {
-                File.WriteAllText(fieldsFile, original);
+                ContentStarFixture.WriteWatchedFile(fieldsFile, original);
                 GlobalFieldsManager.readGlobalFields();
             }
         }
@@ -334,16 +334,16 @@ namespace ContentStar.Tests
             string originalFields = File.ReadAllText(fieldsFile);
             try
             {
-                File.WriteAllText(mappingsFile, originalMappings.Replace(".rpf", ".rpx"));
-                File.WriteAllText(fieldsFile, originalFields.Replace("Sample Game", "Changed Game"));
+                ContentStarFixture.WriteWatchedFile(mappingsFile, originalMappings.Replace(".rpf", ".rpx"));
+                ContentStarFixture.WriteWatchedFile(fieldsFile, originalFields.Replace("Sample Game", "Changed Game"));
 
                 Assert.True(ContentStarFixture.WaitFor(() => FileTypeMappingMgr.GetInstance.getFileType("a.rpx") == "RPF_FILE"));
                 Assert.True(ContentStarFixture.WaitFor(() => GlobalFieldsManager.GetInstance.getGlobalFieldsFromBank("mpSample").m_gameTitle == "Changed Game"));
             }
             finally
             {
-                File.WriteAllText(mappingsFile, originalMappings);
-                File.WriteAllText(fieldsFile, originalFields);
+                ContentStarFixture.WriteWatchedFile(mappingsFile, originalMappings);
+                ContentStarFixture.WriteWatchedFile(fieldsFile, originalFields);
                 ContentStarFixture.WaitFor(() => FileTypeMappingMgr.GetInstance.getFileType("a.rpf") == "RPF_FILE");
                 ContentStarFixture.WaitFor(() => GlobalFieldsManager.GetInstance.getGlobalFieldsFromBank("mpSample").m_gameTitle == "Sample Game");
             }
