@@ -117,7 +117,7 @@ namespace ContentStar.Tests
 
         /// <summary>
         /// Writes a watched file, trying again while the watcher's read of an earlier change holds it open (Mono
-        /// empties the file on such a failed open), then touches it so that the watcher reads it after the write
+        /// empties the file on such a failed open)
         /// </summary>
         public static void WriteWatchedFile(string path, string text)
         {
@@ -133,7 +133,6 @@ namespace ContentStar.Tests
                     Thread.Sleep(50);
                 }
             }
-            File.SetLastWriteTimeUtc(path, DateTime.UtcNow);
         }
 
         public void Dispose()
