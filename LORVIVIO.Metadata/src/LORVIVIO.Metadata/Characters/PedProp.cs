@@ -8,7 +8,7 @@ namespace LORVIVIO.Metadata.Characters
     public class PedProp : IProp
     {
         /// <summary>
-        /// Computed or constant property for the component name
+        /// Computed or constant property for the attachment point name
         /// </summary>
         public String AttachmentPoint
         {
@@ -17,7 +17,7 @@ namespace LORVIVIO.Metadata.Characters
         }
 
         /// <summary>
-        /// Computed or constant property for the component index
+        /// Computed or constant property for the anchor index
         /// </summary>
         public int AnchorIndex
         {

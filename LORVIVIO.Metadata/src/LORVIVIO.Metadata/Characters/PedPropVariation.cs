@@ -53,7 +53,7 @@ namespace LORVIVIO.Metadata.Characters
 
         public Int32 ExpressionCount
         {
-            get { return 5; }
+            get { return ExpressionCountConst; }
         }
 
         [UndoableProperty]

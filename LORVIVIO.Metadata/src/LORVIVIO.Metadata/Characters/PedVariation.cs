@@ -144,26 +144,26 @@ namespace LORVIVIO.Metadata.Characters
             this.CreateComponentVariations(
                 componentInfos.ToList(), componentTextures, clothTunables, propMasks, audioIds, componentFlags, componentIndices, componentAudioIds);
 
-            List<string> propMovements = new List<string>();
+            List<string> anchorPointNames = new List<string>();
             if (anchorPointEnumeration != null)
             {
-                propMovements.AddRange(anchorPointEnumeration.Values.Keys);
+                anchorPointNames.AddRange(anchorPointEnumeration.Values.Keys);
             }
             else
             {
-                propMovements.Add("ANCHOR_HEAD");
-                propMovements.Add("ANCHOR_EYES");
-                propMovements.Add("ANCHOR_EARS");
-                propMovements.Add("ANCHOR_MOUTH");
-                propMovements.Add("ANCHOR_LEFT_HAND");
-                propMovements.Add("ANCHOR_RIGHT_HAND");
-                propMovements.Add("ANCHOR_LEFT_WRIST");
-                propMovements.Add("ANCHOR_RIGHT_WRIST");
-                propMovements.Add("ANCHOR_HIP");
-                propMovements.Add("ANCHOR_LEFT_FOOT");
-                propMovements.Add("ANCHOR_RIGHT_FOOT");
-                propMovements.Add("ANCHOR_PH_L_HAND");
-                propMovements.Add("ANCHOR_PH_R_HAND");
+                anchorPointNames.Add("ANCHOR_HEAD");
+                anchorPointNames.Add("ANCHOR_EYES");
+                anchorPointNames.Add("ANCHOR_EARS");
+                anchorPointNames.Add("ANCHOR_MOUTH");
+                anchorPointNames.Add("ANCHOR_LEFT_HAND");
+                anchorPointNames.Add("ANCHOR_RIGHT_HAND");
+                anchorPointNames.Add("ANCHOR_LEFT_WRIST");
+                anchorPointNames.Add("ANCHOR_RIGHT_WRIST");
+                anchorPointNames.Add("ANCHOR_HIP");
+                anchorPointNames.Add("ANCHOR_LEFT_FOOT");
+                anchorPointNames.Add("ANCHOR_RIGHT_FOOT");
+                anchorPointNames.Add("ANCHOR_PH_L_HAND");
+                anchorPointNames.Add("ANCHOR_PH_R_HAND");
             }
 
             foreach (ITunable tunable in rootTunable.Values.Where(c => c is StructureTunable && c.Name == PROP_INFO_NODE))
@@ -241,7 +241,7 @@ namespace LORVIVIO.Metadata.Characters
                     bool decal = (hasDecal & flag) == flag;
                     bool cutOut = (hasCutout & flag) == flag;
 
-                    this.Props[i] = new PedProp(propMovements[availablePropIds[i]], availablePropIds[i], alpha, decal, cutOut);
+                    this.Props[i] = new PedProp(anchorPointNames[availablePropIds[i]], availablePropIds[i], alpha, decal, cutOut);
                 }
 
                 if (propMetaData == null)
@@ -358,12 +358,12 @@ namespace LORVIVIO.Metadata.Characters
                     where a.t.Name == "clothData"
                     select a.t;
 
-                var test = from a in clothData
+                var ownsCloth = from a in clothData
                            from i in a.Values.OfType<BoolTunable>()
                            where i.Name == "ownsCloth"
                            select i;
 
-                output.Add(test.ToList());
+                output.Add(ownsCloth.ToList());
             }
 
             return output;

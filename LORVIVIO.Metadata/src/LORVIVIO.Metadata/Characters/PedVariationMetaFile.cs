@@ -195,7 +195,7 @@ namespace LORVIVIO.Metadata.Characters
             }
             catch (System.Exception ex)
             {
-                throw (new ParserException(String.Format("Exception serialising metadata to XML.  See InnerException.", new object[0]), ex));
+                throw (new ParserException("Exception serialising metadata to XML.  See InnerException.", ex));
             }
         }
 
@@ -230,17 +230,17 @@ namespace LORVIVIO.Metadata.Characters
             {
                 if (XmlNodeType.Element == reader.NodeType)
                 {
-                    bool IsEmpty = reader.IsEmptyElement;
+                    bool isEmpty = reader.IsEmptyElement;
 
-                    StructMember tempMember = new StructMember(Definition, Definition);
+                    StructMember rootMember = new StructMember(Definition, Definition);
 
                     XmlTunableFactory factory = new XmlTunableFactory();
-                    ITunable temp = factory.Create(null, tempMember, reader);
+                    ITunable root = factory.Create(null, rootMember, reader);
 
-                    if (temp is StructureTunable)
-                        FileRootTunable = temp as StructureTunable;
+                    if (root is StructureTunable)
+                        FileRootTunable = root as StructureTunable;
 
-                    if (!IsEmpty)
+                    if (!isEmpty)
                     {
                         if (XmlNodeType.Text == reader.NodeType)
                             reader.ReadString();

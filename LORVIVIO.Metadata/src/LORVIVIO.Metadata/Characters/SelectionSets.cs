@@ -59,7 +59,7 @@ namespace LORVIVIO.Metadata.Characters
         /// <summary>
         /// Adds a new selection set.
         /// </summary>
-        /// <param name="name">NAme of the selection set to add.</param>
+        /// <param name="name">Name of the selection set to add.</param>
         public SelectionSet AddSelectionSet(String name)
         {
             // Sanity check
