@@ -262,10 +262,10 @@ namespace ContentStar
                 }
 
                 //All files in our project need to be stitched together with types
-                foreach (contentTreeNode nodeFilePath in filesInProject)
+                foreach (contentTreeNode fileNode in filesInProject)
                 {
-                    typeMapping = FileTypeMappingMgr.GetInstance.getFileType(nodeFilePath.FullFilePath);
-                    filePath = (deviceName + nodeFilePath.ProjectRelativeFilePath);
+                    typeMapping = FileTypeMappingMgr.GetInstance.getFileType(fileNode.FullFilePath);
+                    filePath = (deviceName + fileNode.ProjectRelativeFilePath);
                     filePath = filePath.Replace(deviceName + "\\", deviceName);
                     filePath = filePath.Replace("\\", "/");
 
@@ -287,15 +287,15 @@ namespace ContentStar
                         {
                             if (typeMapping == null || typeMapping.Length <= 0)
                             {
-                                if (Globals.InputBox("Type mapping missing", "Enter type mapping enum value for " + nodeFilePath.FullFilePath + " (e.g. RPF_FILE):", ref typeMapping, contentStar.Program.getForm()) == DialogResult.OK)
+                                if (Globals.InputBox("Type mapping missing", "Enter type mapping enum value for " + fileNode.FullFilePath + " (e.g. RPF_FILE):", ref typeMapping, contentStar.Program.getForm()) == DialogResult.OK)
                                 {
-                                    typeMapping = FileTypeMappingMgr.GetInstance.addTypeMapping(nodeFilePath.FullFilePath, typeMapping);
+                                    typeMapping = FileTypeMappingMgr.GetInstance.addTypeMapping(fileNode.FullFilePath, typeMapping);
                                 }
                             }
 
                             if (typeMapping == null || typeMapping.Length <= 0)
                             {
-                                OutputWindow.appendOutput("File does not have a type mapping! " + nodeFilePath.FullFilePath, OutputWindow.MessageType.WARNING);
+                                OutputWindow.appendOutput("File does not have a type mapping! " + fileNode.FullFilePath, OutputWindow.MessageType.WARNING);
                                 continue;
                             }
                             dataFile = new StructureTunable(new StructMember(dataFileDefinition, dataFileDefinition), dataFilesArray);
@@ -305,12 +305,12 @@ namespace ContentStar
                         {
                             if (typeMapping == null || typeMapping.Length <= 0)
                             {
-                                typeMapping = FileTypeMappingMgr.GetInstance.addTypeMapping(nodeFilePath.FullFilePath, (dataFile["fileType"] as EnumTunable).ValueAsString);
+                                typeMapping = FileTypeMappingMgr.GetInstance.addTypeMapping(fileNode.FullFilePath, (dataFile["fileType"] as EnumTunable).ValueAsString);
                             }
 
                             if (typeMapping == null || typeMapping.Length <= 0)
                             {
-                                OutputWindow.appendOutput("File does not have a type mapping! " + nodeFilePath.FullFilePath, OutputWindow.MessageType.WARNING);
+                                OutputWindow.appendOutput("File does not have a type mapping! " + fileNode.FullFilePath, OutputWindow.MessageType.WARNING);
                                 continue;
                             }
                         }
@@ -349,7 +349,7 @@ namespace ContentStar
                             OutputWindow.appendOutput("Duplicated filename " + filePath + " in content.xml of " + project.m_toolsProject.Name, OutputWindow.MessageType.ERROR);
                         }
 
-                        if (nodeFilePath.Internal && !m_addedFilesToEnable.ContainsKey(stringHashCode))
+                        if (fileNode.Internal && !m_addedFilesToEnable.ContainsKey(stringHashCode))
                         {
                             enableFile = (StringTunable)TunableFactory.Create(projectEnableFilesArray, (projectEnableFilesArray.Definition as ArrayMember).ElementType);
                             enableFile.Value = filePath;
@@ -398,7 +398,7 @@ namespace ContentStar
                         dataFilesArray.Add(file);
                     }
 
-                    List<ITunable> sortList2 = new List<ITunable>();
+                    List<ITunable> enableFilesSortList = new List<ITunable>();
                     for (int i = 0; i < m_oldFilesToEnableOrder.Count; i++)
                     {
                         int value = m_oldFilesToEnableOrder[i];
@@ -407,20 +407,20 @@ namespace ContentStar
                             StringTunable file = (projectEnableFilesArray[j] as StringTunable);
                             if (value == Globals.getStringHashCode(file.Value))
                             {
-                                sortList2.Add(file);
+                                enableFilesSortList.Add(file);
                                 break;
                             }
                         }
                     }
                     for (int i = 0; i < projectEnableFilesArray.Items.Count; i++)
                     {
-                        if (!sortList2.Contains(projectEnableFilesArray[i]))
+                        if (!enableFilesSortList.Contains(projectEnableFilesArray[i]))
                         {
-                            sortList2.Add(projectEnableFilesArray[i]);
+                            enableFilesSortList.Add(projectEnableFilesArray[i]);
                         }
                     }
                     projectEnableFilesArray.Clear();
-                    foreach (ITunable file in sortList2)
+                    foreach (ITunable file in enableFilesSortList)
                     {
                         projectEnableFilesArray.Add(file);
                     }
@@ -571,7 +571,7 @@ namespace ContentStar
     }
 
     /// <summary>
-    /// Example implementation of file exclusion, a reaDer creates a collection of excludes that allows Content Xml Writers to skip writing out files
+    /// Example implementation of file exclusion, a reader creates a collection of excludes that allows Content Xml Writers to skip writing out files
     /// excluded.
     /// </summary>
     [System.Serializable]

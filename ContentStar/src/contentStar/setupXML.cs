@@ -8,7 +8,6 @@ using contentStar;
 using LORVIVIO.Metadata;
 using LORVIVIO.Metadata.Data;
 using LORVIVIO.Metadata.Parser;
-using Enumerable = System.Linq.Enumerable;
 
 namespace ContentStar
 {
@@ -256,19 +255,17 @@ namespace ContentStar
                             //Loop accross all change set groups
                             foreach (StructureTunable mergeChangeSetGroup in mergeChangeSetGroups.Items.OfType<StructureTunable>())
                             {
-                                Dictionary<String, ITunable> structure = mergeChangeSetGroup as Dictionary<String, ITunable>;
                                 bool nameHashMatch = true;
-                                StringTunable mergeNameHashString = structure["NameHash"] as StringTunable;
-                                ArrayTunable mergeContentChangeSets = structure["ContentChangeSets"] as ArrayTunable;
+                                StringTunable mergeNameHashString = mergeChangeSetGroup["NameHash"] as StringTunable;
+                                ArrayTunable mergeContentChangeSets = mergeChangeSetGroup["ContentChangeSets"] as ArrayTunable;
 
                                 //Check if group already exists. If so, merge in changesets to match
                                 foreach (StructureTunable contentChangeSetGroup in contentChangeSetGroups.Items.OfType<StructureTunable>())
                                 {
-                                    Dictionary<String, ITunable> updateGroupStructure = contentChangeSetGroup as Dictionary<String, ITunable>;
-                                    StringTunable updateNameHasString = updateGroupStructure["NameHash"] as StringTunable;
-                                    ArrayTunable updateContentChangeSets = updateGroupStructure["ContentChangeSets"] as ArrayTunable;
+                                    StringTunable updateNameHashString = contentChangeSetGroup["NameHash"] as StringTunable;
+                                    ArrayTunable updateContentChangeSets = contentChangeSetGroup["ContentChangeSets"] as ArrayTunable;
 
-                                    if (mergeNameHashString.Value == updateNameHasString.Value)
+                                    if (mergeNameHashString.Value == updateNameHashString.Value)
                                     {
                                         nameHashMatch = false;
 
@@ -322,7 +319,7 @@ namespace ContentStar
         {
             foreach (StructureTunable item in changeSets.OfType<StructureTunable>())
             {
-                StringTunable changeSetName = (item as Dictionary<String, ITunable>)["changeSetName"] as StringTunable;
+                StringTunable changeSetName = item["changeSetName"] as StringTunable;
 
                 if (String.Compare(changeSetName.Value, changeSetToCheck.Value, true) == 0)
                 {
